@@ -1,0 +1,7 @@
+/// <summary>
+/// A component that the Game advances once per tick
+/// </summary>
+public interface CanTick
+{
+    void TickUpdate();
+}
