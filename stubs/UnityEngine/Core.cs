@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's object model and player loop: scenes are built in code and
-// Engine.Frame() runs one frame the way the engine would. Not the real engine.
+// Engine.Frame(count) runs frames the way the engine would. Not the real engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -155,7 +155,12 @@ namespace UnityEngine
             Input.Clear();
         }
 
-        public static void Frame()
+        public static void Frame(int count = 1)
+        {
+            for (int i = 0; i < count; i++) { Step(); }
+        }
+
+        static void Step()
         {
             Input.BeginFrame();
             List<MonoBehaviour> behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
