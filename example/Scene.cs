@@ -84,6 +84,7 @@ public class Scene
         Set(ambient, "ambientFogColorDay", new Color(0.8f, 0.8f, 0.9f));
         Set(ambient, "ambientFogColorNight", new Color(0.05f, 0.05f, 0.1f));
         s.chat = s.game.AddComponent<ChatManager>();
+        Set(s.chat, "chatText", s.chatText);
 
         s.player = s.Make("Player");
         s.player.tag = "Player";

@@ -1,5 +1,6 @@
 using Mirror;
 using UnityEngine;
+using UnityEngine.UI;
 
 [System.Serializable]
 public struct ChatMessage
@@ -26,6 +27,7 @@ public class ChatManager : NetworkBehaviour
     private bool typingMessage;
     private float timeOfLastActivity;
     public float lengthToKeepChatOpenOnActivity = 10;
+    [SerializeField] private Text chatText;
 
     private void Start()
     {
@@ -33,18 +35,55 @@ public class ChatManager : NetworkBehaviour
     }
     private void Update()
     {
+        if (!typingMessage)
+        {
+            if (Input.GetKeyDown(KeyCode.Return)) { OpenChatBox(); }
+        }
+        else
+        {
+            foreach (char c in Input.inputString)
+            {
+                if (c == '\b')
+                {
+                    if (currentBuffer.Length > 0) { currentBuffer = currentBuffer.Substring(0, currentBuffer.Length - 1); }
+                }
+                else if (c == '\n' || c == '\r')
+                {
+                    SendMessage();
+                    CloseChatBox();
+                }
+                else
+                {
+                    currentBuffer += c;
+                }
+            }
+        }
+
+        if (typingMessage || (length > 0 && Time.time - timeOfLastActivity < lengthToKeepChatOpenOnActivity)) { ShowChatBox(); }
+        else { HideChatBox(); }
     }
     private void OpenChatBox()
     {
+        typingMessage = true;
     }
     private void CloseChatBox()
     {
+        typingMessage = false;
     }
     private void HideChatBox()
     {
+        chatText.enabled = false;
     }
     private void ShowChatBox()
     {
+        // Oldest first: the stored messages end just before insertIndex.
+        string text = "";
+        for (int i = 0; i < length; i++)
+        {
+            text += chatMessages[(insertIndex - length + i + chatMessages.Length) % chatMessages.Length].message + "\n";
+        }
+        chatText.text = text + currentBuffer;
+        chatText.enabled = true;
     }
     private void ExecuteCommand()
     {

@@ -105,9 +105,9 @@ public class TimeController : NetworkBehaviour, CanTick {
     }
 
     public int currentPhase {
-        // Rounds to the nearest half-cycle, so at 4999 ticks the phase is already 1 and the next
-        // clamp boundary is 10000.
-        get => Mathf.RoundToInt(ticks / (ticksInCycle / 2f));
+        // The index of the current half-cycle, so at 4999 ticks the phase is 0 and the next clamp
+        // boundary is 5000.
+        get => Mathf.FloorToInt(ticks / (ticksInCycle / 2f));
     }
 
 

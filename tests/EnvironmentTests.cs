@@ -23,6 +23,26 @@ public class EnvironmentTests
     }
 
     [Fact]
+    public void AdvanceStopsAtTheNextHalfCycleBoundary()
+    {
+        Scene scene = Scene.Build();
+        Scene.Set(scene.time, "currentTicks", 4998f);
+        scene.time.daySpeed = 3;
+        scene.time.nightSpeed = 4;
+        Engine.Frame();
+        Assert.Equal(5000, scene.time.ticks);
+        Assert.True(scene.time.isNight);
+        Engine.Frame();
+        Assert.Equal(5004, scene.time.ticks);
+
+        Scene.Set(scene.time, "currentTicks", 9998f);
+        Engine.Frame();
+        Assert.Equal(10000, scene.time.ticks);
+        Assert.True(scene.time.isDay);
+        Assert.Equal(1, scene.time.dayCount);
+    }
+
+    [Fact]
     public void AmbientLightAndFogFollowTheDayNightValue()
     {
         Scene scene = Scene.Build();
