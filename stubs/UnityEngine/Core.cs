@@ -182,7 +182,7 @@ namespace UnityEngine
                 if (Time.time >= coroutine.resumeAt && !coroutine.Step()) coroutines.Remove(coroutine);
             }
             foreach (MonoBehaviour behaviour in behaviours.Where(b => b.started)) Send(behaviour, "FixedUpdate", true);
-            Physics.Step(objects.Where(o => o.activeInHierarchy).ToList());
+            Physics.Step();
             Input.EndFrame();
             Time.time += Time.deltaTime;
         }

@@ -81,7 +81,7 @@ namespace UnityEngine
     public static class Physics
     {
         public static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
-        static List<BoxCollider> boxes = new List<BoxCollider>();
+        static IEnumerable<BoxCollider> boxes => Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<BoxCollider>());
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(origin, direction, out _, maxDistance);
 
@@ -91,7 +91,7 @@ namespace UnityEngine
             hit = new RaycastHit { distance = float.PositiveInfinity };
             Vector3 d = direction.normalized;
             float[] o = { origin.x, origin.y, origin.z }, dir = { d.x, d.y, d.z };
-            foreach (BoxCollider box in boxes.Where(b => b.gameObject.activeInHierarchy))
+            foreach (BoxCollider box in boxes)
             {
                 Vector3 boxMin = box.min, boxMax = box.max;
                 float[] lo = { boxMin.x, boxMin.y, boxMin.z }, hi = { boxMax.x, boxMax.y, boxMax.z };
@@ -113,10 +113,9 @@ namespace UnityEngine
         }
 
         /// <summary>Gravity and velocity for each body, which comes to rest on the top of a box it falls onto.</summary>
-        internal static void Step(List<GameObject> objects)
+        internal static void Step()
         {
-            boxes = objects.SelectMany(o => o.GetComponents<BoxCollider>()).ToList();
-            foreach (Rigidbody body in objects.SelectMany(o => o.GetComponents<Rigidbody>()))
+            foreach (Rigidbody body in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody>()).ToList())
             {
                 body.velocity += gravity * Time.deltaTime;
                 Vector3 from = body.transform.position, to = from + body.velocity * Time.deltaTime;
