@@ -115,11 +115,12 @@ namespace UnityEngine
         /// <summary>Gravity and velocity for each body, which comes to rest on the top of a box it falls onto.</summary>
         internal static void Step()
         {
+            List<BoxCollider> colliders = boxes.ToList();
             foreach (Rigidbody body in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody>()).ToList())
             {
                 body.velocity += gravity * Time.deltaTime;
                 Vector3 from = body.transform.position, to = from + body.velocity * Time.deltaTime;
-                foreach (BoxCollider box in boxes.Where(b => b.gameObject != body.gameObject))
+                foreach (BoxCollider box in colliders.Where(b => b.gameObject != body.gameObject))
                 {
                     Vector3 boxMin = box.min, boxMax = box.max;
                     if (to.x >= boxMin.x && to.x <= boxMax.x && to.z >= boxMin.z && to.z <= boxMax.z
