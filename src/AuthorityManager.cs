@@ -96,7 +96,7 @@ public class AuthorityManager : NetworkBehaviour
         networkId.AssignClientAuthority(connection);
         TargetOnChangeAuthority(connection, true);
 
-        if (prevOwner != null)
+        if (prevOwner != null && prevOwner != connection)
         {
             TargetOnChangeAuthority(prevOwner, false);
         }

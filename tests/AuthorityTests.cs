@@ -19,6 +19,10 @@ public class AuthorityTests
         authority.enabled = true;
         Assert.True(crate.hasAuthority);
         Assert.True(marker.activeSelf);
+        authority.enabled = false;
+        crate.AssignClientAuthority(NetworkServer.connections[0]);
+        authority.enabled = true;
+        Assert.True(marker.activeSelf);
 
         Engine.Frame();
         Assert.Equal("Chunk 0,0", scene.crate.transform.parent.gameObject.name);
