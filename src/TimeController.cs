@@ -27,7 +27,7 @@ public class TimeController : NetworkBehaviour, CanTick {
     [SyncVar] private float currentTicks = 25f * 100;
 
     public GameObject lightsParent;
-    public float targetLightAngle;
+    [SyncVar] public float targetLightAngle;
     public bool shouldPassTime = true;
 
     void Awake() {

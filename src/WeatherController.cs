@@ -80,6 +80,7 @@ public class WeatherController : NetworkBehaviour, CanTick {
         windDirection = windDirection + UnityEngine.Random.Range(-10000 * windDirectionChangeRate, 10000 * windDirectionChangeRate) / 10000;
     }
 
+    [ClientRpc]
     public void UpdateWeather() {
         // Change wind speed and direction
         SetWindVelocity();
