@@ -393,9 +393,8 @@ public class CharacterControllerScript : NetworkBehaviour
             {
                 return hit.distance;
             }
-            // -1 means nothing was hit, which is below isLandingDistanceThreshold and so can count
-            // as near the ground.
-            return -1;
+            // Nothing was hit, so the character is never near the ground.
+            return Mathf.Infinity;
         }
     }
 
