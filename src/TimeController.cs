@@ -97,8 +97,8 @@ public class TimeController : NetworkBehaviour, CanTick {
     public bool isNight { get => !isDay; }
 
     public int dayCount {
-        // Integer division already floors, so day 0 covers ticks 0 to 9999 with the default cycle.
-        get => Mathf.FloorToInt(ticks / ticksInCycle);
+        // Integer division floors, so day 0 covers ticks 0 to 9999 with the default cycle.
+        get => ticks / ticksInCycle;
         // Keeps the time within the current day while replacing the day count; negative counts
         // become day 0.
         set => ticks = Mathf.Max(value, 0) * ticksInCycle + (ticks % ticksInCycle);

@@ -121,8 +121,8 @@ public class WeatherController : NetworkBehaviour, CanTick {
             ParticleSystem.MinMaxCurve minMaxCurveAtRadomTwoConstants = windEmissionRate.rateOverTime;
             // The same windVariation is used here as a particle rate, so low wind can give a
             // negative lower bound.
-            minMaxCurveAtRadomTwoConstants.constantMin = ((float) defaultWindEmission) * windSpeed - windVariation;
-            minMaxCurveAtRadomTwoConstants.constantMax = ((float) defaultWindEmission) * windSpeed + windVariation;
+            minMaxCurveAtRadomTwoConstants.constantMin = defaultWindEmission * windSpeed - windVariation;
+            minMaxCurveAtRadomTwoConstants.constantMax = defaultWindEmission * windSpeed + windVariation;
             windEmissionRate.rateOverTime = minMaxCurveAtRadomTwoConstants;
         }
     }
@@ -132,7 +132,7 @@ public class WeatherController : NetworkBehaviour, CanTick {
         var snowEmissionModule = snowFX.GetComponent<ParticleSystem>().emission;
         // Snow emission is defaultSnowEmission times the 0..1 scale, e.g. 200 × 0.5 gives 100
         // particles per second.
-        snowEmissionModule.rateOverTime = ((float) defaultSnowEmission) * this.snowEmissionRate;
+        snowEmissionModule.rateOverTime = defaultSnowEmission * this.snowEmissionRate;
     }
 
     public float GetWindSpeedX() {
